@@ -155,20 +155,20 @@ namespace XsklSimpLoaderLib
 			{
 				if (startTime != null)
 				{
-					// Pad count is the time since the previous sample divided by the interval,
-					// truncated toward zero. For example, a last time of 10.0, a next start of
-					// 10.5 and an interval of 0.1 give 5 fill values. A zero or negative count
+					// Pad count is the time since the reference divided by the interval,
+					// rounded. For example, a last sample at 10.0, a next start of 10.5 and
+					// an interval of 0.1 give 4 fill values. A zero or negative count
 					// adds nothing.
-					var pad = (int)((packet.First().Time - startTime.Value) / sig.Info.Interval);
+					var pad = (int)Math.Round((packet.First().Time - startTime.Value) / sig.Info.Interval);
 					Console.WriteLine(new {pad});
 					if (pad > 0)
 						merge.Add(Enumerable.Repeat(padValue, pad));
 				}
 				merge.Add(packet.Select(el => mulSig * el.Value));
-				// After each packet the reference moves to that packet's last sample, so later
-				// gaps are measured between packets. With a null startTime the first packet gets
-				// no leading fill.
-				startTime = packet.Last().Time;
+				// After each packet the reference moves one interval past that packet's last
+				// sample, so later gaps are measured between packets. With a null startTime the
+				// first packet gets no leading fill.
+				startTime = packet.Last().Time + sig.Info.Interval;
 			}
 			return merge.SelectMany(el => el).ToArray();
 		}

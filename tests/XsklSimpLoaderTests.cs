@@ -12,7 +12,7 @@ namespace XsklSimpLoaderLib.Tests
 		public XsklSimpLoaderTests()
 		{
 			Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
-			File.WriteAllText("r.xskl", "<Header><Sig Id='ecg' Title='ECG' Interval='1' File='a'/><Sig Id='ev' SampType='Irregular' File='b'/>"
+			File.WriteAllText("r.xskl", "<Header><Sig Id='ecg' Title='ECG' Interval='1' File='a'/><Sig Id='tenth' Interval='0.1' File='a'/><Sig Id='ev' SampType='Irregular' File='b'/>"
 				+ "<Sig Id='two' File='b'/><Sig Id='two' File='b'/></Header>");
 			File.WriteAllText("a", "1 1.5 2\n4 3\n");
 			File.WriteAllText("b", "0 5\n");
@@ -23,8 +23,8 @@ namespace XsklSimpLoaderLib.Tests
 		[Fact]
 		public void Load()
 		{
-			Assert.StartsWith("reading....." + Environment.NewLine + "loaded", output.ToString());
-			Assert.Equal(new[] { "ecg", "ev", "two", "two" }, loader.SigIdList());
+			Assert.StartsWith("reading......." + Environment.NewLine + "loaded", output.ToString());
+			Assert.Equal(new[] { "ecg", "tenth", "ev", "two", "two" }, loader.SigIdList());
 		}
 		
 		[Fact]
@@ -53,8 +53,9 @@ namespace XsklSimpLoaderLib.Tests
 		[Fact]
 		public void GetEqSampSigPadded()
 		{
-			Assert.Equal(new double[] { 1.5, 2, 0, 0, 3 }, loader.GetEqSampSigPadded("ecg", 0));
-			Assert.Equal(new double[] { 9, 3, 4, 9, 9, 6 }, loader.GetEqSampSigPadded("ecg", 9, 0, 2));
+			Assert.Equal(new double[] { 1.5, 2, 0, 3 }, loader.GetEqSampSigPadded("ecg", 0));
+			Assert.Equal(new double[] { 9, 3, 4, 9, 6 }, loader.GetEqSampSigPadded("ecg", 9, 0, 2));
+			Assert.Equal(31, loader.GetEqSampSigPadded("tenth", 0).Length);
 		}
 		
 		[Fact]
