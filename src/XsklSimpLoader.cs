@@ -1,6 +1,7 @@
 namespace XsklSimpLoaderLib
 {
 	using System;
+	using System.Collections.Generic;
 	using System.IO;
 	using System.Linq;
 	using Autofac;
@@ -150,7 +151,7 @@ namespace XsklSimpLoaderLib
 				Console.WriteLine($"EquallySampled sig '{id}' not found");
 				return new double[]{};
 			}
-			var merge = new System.Collections.Generic.List<System.Collections.Generic.IEnumerable<double>>();
+			var merge = new List<IEnumerable<double>>();
 			foreach (var packet in sig.IterSig().PacketsIter())
 			{
 				if (startTime != null)
